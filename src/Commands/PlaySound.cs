@@ -1,0 +1,57 @@
+using MischiefMaker.Common;
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace MischiefMaker.Commands
+{
+    /// <summary>
+    /// Console command that plays a named sound to everyone near a player.
+    /// </summary>
+    public class PlaySound : ConsoleCmdAbstract
+    {
+        protected override string getDescription()
+        {
+            return "Play a sound at a player's location.";
+        }
+
+        public override string GetHelp()
+        {
+            return "Play a sound at a player's location." +
+               "\nUsage:" +
+               "\n mm-ps <PlayerId> <SoundName>";
+        }
+
+        protected override string[] getCommands()
+        {
+            return new string[] { "mm-ps", String.Empty };
+        }
+
+        public override void Execute(List<string> _params, CommandSenderInfo _senderInfo)
+        {
+            if (_params.Count == 0)
+            {
+                SdtdConsole.Instance.Output("MMLog: Play sound failed. Invalid number of arguments.");
+                return;
+            }
+
+            string param1 = _params[0]; // player to play sound
+            // "+" stands for a space in sound names.
+            string param2 = _params.Count > 1 ? _params[1].Replace("+", " ") : "zombiefemalescoutalert";
+
+            ClientInfo client = ConsoleHelper.ParseParamIdOrName(param1);
+            if (client == null)
+            {
+                SdtdConsole.Instance.Output("MMLog: Unable to play sound. Player ({0}) not recognized.", param1);
+                return;
+            }
+
+            EntityPlayer player = GameManager.Instance.World.Players.dict[client.entityId];
+            // The sound is placed one second ahead along the player's movement so it is heard
+            // where they are heading.
+            Vector3 pos = player.position + player.GetVelocityPerSecond();
+            // Linear rolloff makes the volume fade evenly with distance.
+            GameManager.Instance.PlaySoundAtPositionServer(pos, param2, AudioRolloffMode.Linear, 0);
+        }
+    }
+}

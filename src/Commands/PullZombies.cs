@@ -1,0 +1,144 @@
+using MischiefMaker.Common;
+using System;
+using System.Text;
+using UnityEngine;
+
+namespace MischiefMaker.Commands
+{
+    /// <summary>
+    /// Console command that moves awake enemies toward a player, then spawns more from a group
+    /// until a target count is reached, and prints the affected ids.
+    /// </summary>
+    class PullZombies : ConsoleCmdAbstract
+    {
+        /// <summary>
+        /// Nearest distance in metres an enemy may end up from the player, and the ring radius for
+        /// new spawns.
+        /// </summary>
+        static int SAFE_DISTANCE = 5;
+
+        protected override string getDescription()
+        {
+            return "Pull zombies closer to the player";
+        }
+
+        public override string GetHelp()
+        {
+            return "Pull zombies closer to the player" +
+               "\nUsage:" +
+               "\n   mm-pull";
+        }
+
+        protected override string[] getCommands()
+        {
+            return new string[] { "mm-pull", String.Empty };
+        }
+
+        public override void Execute(System.Collections.Generic.List<string> _params, CommandSenderInfo _senderInfo)
+        {
+            if (_params.Count == 0)
+            {
+                SdtdConsole.Instance.Output("MMLog: Pull zombies failed. Invalid number of arguments.");
+                return;
+            }
+
+            string playerToPull = _params[0]; // pull zombies towards this player
+            // Despite its name, this argument is an upper bound on the distance: only enemies this
+            // close or closer are pulled, and 0 means any.
+            int minDistance = (_params.Count > 1) ? Math.Max(0, MMUtils.ParseInt(_params[1], 0)) : 0; // only pull zombies within this distance (0 for any)
+            // Despite its name, this argument is a head count: spawning continues until pulled
+            // plus spawned reaches it.
+            int maxDistance = (_params.Count > 2) ? Math.Max(0, MMUtils.ParseInt(_params[2], 0)) : 0; // spawn zombies until this many are near the player
+            string transactionId = (_params.Count > 3) ? _params[3] : "0";
+            string entityGroup = (_params.Count > 4) ? _params[4] : "ZombiesAll";
+
+            ClientInfo pullClient = ConsoleHelper.ParseParamIdOrName(playerToPull);
+            if (pullClient == null)
+            {
+                SdtdConsole.Instance.Output("MMLog: Pull zombies failed. Player ({0}) not recognized.", _params[0]);
+                return;
+            }
+
+            EntityPlayer pullPlayer = GameManager.Instance.World.Players.dict[pullClient.entityId];
+            if (pullPlayer == null)
+            {
+                SdtdConsole.Instance.Output("MMLog: Pull zombies failed. Player ({0}) not found.", _params[0]);
+                return;
+            }
+
+            StringBuilder zombieIds = new StringBuilder();
+
+            int spawnedZeds = 0;
+            foreach (Entity entity in GameManager.Instance.World.Entities.list)
+            {
+                var entityEnemy = entity as EntityEnemy;
+                if (entityEnemy != null && entity.IsAlive())
+                {
+                    var curZombie = (EntityAlive)entityEnemy;
+                    if (!curZombie.IsSleeping)
+                    {
+                        double distance = Vector3.Distance(curZombie.position, pullPlayer.position);
+                        // Enemies already within the safe distance are left where they are.
+                        if (distance >= SAFE_DISTANCE && (minDistance <= 0 || distance <= minDistance))
+                        {
+                            var dist = curZombie.position - pullPlayer.position;
+                            // The new offset is a tenth of the old one, capped at 10 per axis; the
+                            // cap applies only to the positive side, so large negative offsets are
+                            // kept whole.
+                            float dx = Math.Min(10, dist.x * .1f);
+                            float dy = Math.Min(10, dist.z * .1f);
+                            double dl = Math.Sqrt(dx * dx + dy * dy);
+                            // Short offsets are stretched to the safe distance: an offset of (2,0)
+                            // becomes (5,0).
+                            if (dl < SAFE_DISTANCE)
+                            {
+                                float scale = (float)(SAFE_DISTANCE / dl);
+                                dx = dx * scale;
+                                dy = dy * scale;
+                            }
+
+                            var pos = MMUtils.GetSpawnPosition(pullPlayer.position, dx, dy, true);
+                            curZombie.SetPosition(pos, true);
+                            curZombie.SetRotation(MMUtils.GetDirectionFacingPlayer(pullPlayer.position, pos));
+                            // The attack target is held for 3600, the same length used by the
+                            // other commands.
+                            curZombie.SetAttackTarget(pullPlayer, 3600);
+                            ++spawnedZeds;
+
+                            if (zombieIds.Length > 0)
+                            {
+                                zombieIds.Append(",");
+                            }
+
+                            zombieIds.Append(curZombie.entityId);
+                        }
+                    }
+                }
+            }
+
+            var random = new System.Random();
+            // If at least this many were pulled, nothing is spawned.
+            for (int i = spawnedZeds; i < maxDistance; i++)
+            {
+                double angle = random.NextDouble() * 2 * Math.PI;
+                // New enemies spawn on a circle of the safe radius around the player, at a random
+                // angle.
+                float x = (float)(Math.Cos(angle) * SAFE_DISTANCE);
+                float y = (float)(Math.Sin(angle) * SAFE_DISTANCE);
+                Vector3 spawnPos = MMUtils.GetSpawnPosition(pullPlayer.position, x, y, true);
+
+                var zombieId = MMUtils.SpawnZombieFromGroup(entityGroup, spawnPos, pullPlayer.position, null);
+                if (zombieIds.Length > 0)
+                {
+                    zombieIds.Append(",");
+                }
+                zombieIds.Append(zombieId);
+            }
+            
+            SdtdConsole.Instance.Output("MMPull: {0} {1}", zombieIds.ToString(), transactionId);
+
+            // The same result goes to the server log as well as to the console caller.
+            Log.Out("MMNotifyPull: {0} {1}", zombieIds.ToString(), transactionId);
+        }
+    }
+}
