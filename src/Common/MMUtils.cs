@@ -6,7 +6,7 @@ using UnityEngine;
 
 namespace MischiefMaker.Common
 {
-    public class MMUtils
+    public static class MMUtils
     {
         private static readonly double DEG_TO_RAD = Math.PI / 180f;
         private static readonly float STANDING_STILL_THRESHOLD = 0.25f;
@@ -47,7 +47,7 @@ namespace MischiefMaker.Common
         }
 
         // returns direction, offset
-        public static Tuple<double, double> GetDirectionAndOffset(double playerDirection, Vector3 playerVelocity, bool inVehicle)
+        public static Tuple<double, double> GetDirectionAndOffset(this double playerDirection, Vector3 playerVelocity, bool inVehicle)
         {
             // Returns a polar pair (angle in radians, distance) that places a spawn ahead of the
             // player.
@@ -88,7 +88,7 @@ namespace MischiefMaker.Common
         /// <summary>
         /// Shortcut that runs the spawn search against the current game world.
         /// </summary>
-        public static Vector3 GetSpawnPosition(Vector3 playerPosition, float xOffset, float zOffset, bool allowNearSpawn = true)
+        public static Vector3 GetSpawnPosition(this Vector3 playerPosition, float xOffset, float zOffset, bool allowNearSpawn = true)
         {
             return GetDirectSpawnPosition(GameManager.Instance.World, playerPosition, xOffset, zOffset, allowNearSpawn);
         }
@@ -217,7 +217,7 @@ namespace MischiefMaker.Common
         /// <summary>
         /// Any unparsable input, including null or empty, gives back the default value.
         /// </summary>
-        public static int ParseInt(string input, int defaultValue)
+        public static int ParseInt(this string input, int defaultValue = 0)
         {
             int value;
             if (int.TryParse(input, out value))
@@ -241,12 +241,12 @@ namespace MischiefMaker.Common
         /// Converts a game yaw in degrees to a math angle in radians. With invert off, 0 gives +90
         /// degrees, about 1.571 rad.
         /// </summary>
-        public static double ConvertRotation(float rotation, bool invert)
+        public static double ConvertRotation(this float rotation, bool invert = false)
         {
             return (-rotation + (invert ? -90 : 90)) * DEG_TO_RAD;
         }
 
-        public static Vector3 GetDirectionFacingPlayer(Vector3 playerPosition, Vector3 spawnPosition)
+        public static Vector3 GetDirectionFacingPlayer(this Vector3 playerPosition, Vector3 spawnPosition)
         {
             Vector3 lookRotation = playerPosition - spawnPosition;
             // Converts an atan2 angle into the game's yaw. A target straight along +x gives 0
@@ -329,7 +329,7 @@ namespace MischiefMaker.Common
         /// <summary>
         /// Returns true when any of the three mod buffs is active on the player.
         /// </summary>
-        public static bool HasMMBuff(EntityPlayer entityPlayer)
+        public static bool HasMMBuff(this EntityPlayer entityPlayer)
         {
             try
             {
