@@ -7,6 +7,7 @@ namespace MischiefMakerMod
     {
         public void InitMod(Mod _modInstance)
         {
+            ModEvents.EntityKilled.RegisterHandler(EntityKilled);
         }
 
         /// <summary>

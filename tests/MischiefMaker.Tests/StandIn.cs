@@ -17,5 +17,29 @@ namespace MischiefMaker.Tests
             GameManager.Instance = new GameManager(world);
             return world;
         }
+
+        /// <summary>
+        /// Starts as the stand-in server does, with the mod installed in a Mods folder, on the
+        /// default world or the named world file of the sample data.
+        /// </summary>
+        public static void Start(string worldFile = "world.xml")
+        {
+            string home = AppContext.BaseDirectory;
+            string mod = Path.Combine(home, "Mods", "MischiefMaker");
+            Directory.CreateDirectory(Path.Combine(mod, "Config"));
+            foreach (string file in new[] { "MischiefMaker.dll", "ModInfo.xml", "Config/buffs.xml", "Config/entityclasses.xml" })
+            {
+                File.Copy(Path.Combine(home, file), Path.Combine(mod, file), true);
+            }
+            GameServer.Start(Path.Combine(home, "Data"), Path.Combine(home, "Mods"), Path.Combine(home, "Data", worldFile));
+        }
+
+        /// <summary>
+        /// Runs a command line through the console; the lines it output.
+        /// </summary>
+        public static List<string> Run(string line)
+        {
+            return SdtdConsole.Instance.ExecuteLine(line);
+        }
     }
 }
