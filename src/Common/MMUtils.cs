@@ -77,7 +77,7 @@ namespace MischiefMaker.Common
                     // pushes the spawn clear of the player.
                     double bumpedMagnitude = Math.Max(3, magnitude);
                     double xOffset = Math.Cos(playerDirection) * bumpedMagnitude + playerVelocity.x;
-                    double yOffset = Math.Sin(playerDirection) * bumpedMagnitude + playerVelocity.y;
+                    double yOffset = Math.Sin(playerDirection) * bumpedMagnitude + playerVelocity.z;
                     double direction = Math.Atan2(yOffset, xOffset);
                     double offset = Hypotenuse(xOffset, yOffset);
                     return new Tuple<double, double>(direction, offset);

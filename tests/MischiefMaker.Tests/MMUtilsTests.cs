@@ -53,10 +53,11 @@ namespace MischiefMaker.Tests
             Assert.Equal(facing, standing.Item1, 6);
             Assert.Equal(4, standing.Item2, 6);
 
-            // Walking slowly east while facing north: at least three units ahead, plus the motion.
-            Tuple<double, double> walking = facing.GetDirectionAndOffset(new Vector3(1, 0, 0), false);
-            Assert.Equal(Math.Atan2(3, 1), walking.Item1, 6);
-            Assert.Equal(Math.Sqrt(10), walking.Item2, 6);
+            // Walking slowly north-east while facing north: at least three units ahead, plus one
+            // second of the motion.
+            Tuple<double, double> walking = facing.GetDirectionAndOffset(new Vector3(1, 0.5f, 1), false);
+            Assert.Equal(Math.Atan2(4, 1), walking.Item1, 6);
+            Assert.Equal(Math.Sqrt(17), walking.Item2, 6);
 
             // Riding: two seconds of the vehicle's travel, whatever the facing.
             Tuple<double, double> riding = facing.GetDirectionAndOffset(new Vector3(5, 0, 5), true);
