@@ -17,10 +17,10 @@ namespace MischiefMaker.Common
         public static string SpawnZombieFromGroup(string entityGroup, Vector3 spawnPosition, Vector3 investigatePosition, string spawnerName)
         {
             int seed = 0;
-            // A class id of zero or below means the group gave no usable entity, so the code falls
-            // back to the "ZombiesAll" group.
+            // A class id of zero means the group gave no usable entity, so the code falls back to
+            // the "ZombiesAll" group. Class ids are name hashes and may be negative.
             int entityClass = EntityGroups.GetRandomFromGroup(entityGroup, ref seed);
-            if (entityClass <= 0)
+            if (entityClass == 0)
             {
                 entityClass = EntityGroups.GetRandomFromGroup("ZombiesAll", ref seed);
             }
