@@ -419,7 +419,7 @@ namespace MischiefMaker.Commands
                 {
                     xRadius = MMUtils.ParseInt(argumentList[0], 1);
                     zRadius = MMUtils.ParseInt(argumentList[1], 1);
-                    yHeight = MMUtils.ParseInt(argumentList[1], 2);
+                    yHeight = MMUtils.ParseInt(argumentList[2], 2);
                 }
             }
 

@@ -41,9 +41,7 @@ namespace MischiefMaker.Commands
                 return;
             }
 
-            // The second parameter is read as the transaction id, even though the help text lists
-            // DamageAmount in that position.
-            string transId = _params.Count > 1 ? _params[1] : "0";
+            string transId = _params.Count > 2 ? _params[2] : "0";
             Entity e = GameManager.Instance.World.GetEntity(entityId);
 
             EntityVehicle vehicle = e as EntityVehicle;
