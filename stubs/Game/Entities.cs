@@ -2,7 +2,6 @@
 // An entity is dead when its health is 0, and stays in the world until it is removed.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
 
 public enum EnumDamageSource

@@ -1,6 +1,5 @@
 // Stands in for the game's saved world; this is not the game's code. Reads a world file of
 // plain XML (see Data/world.xml) into a new in-memory world.
-using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;

@@ -15,11 +15,6 @@ namespace MischiefMaker.Tests
             return World.GetBlock(x, y, z).Block.blockName;
         }
 
-        private static List<string> Logged(string prefix)
-        {
-            return Log.Lines.Where(line => line.StartsWith(prefix)).ToList();
-        }
-
         [Fact]
         public void PlaceBlockSetsBlocksOnTheGroundAndCanTeleportThePlayer()
         {
@@ -29,7 +24,7 @@ namespace MischiefMaker.Tests
             Assert.Equal(new[] { "MMBlocks: pb2 cobblestone:3,42,0" }, StandIn.Run("mm-pb 171 2,1 cobblestone 1,-1 0 pb2"));
 
             Assert.Equal(new[] { "woodBlock", "woodBlock", "woodBlock", "cobblestone" }, new[] { BlockAt(3, 41, 0), BlockAt(4, 41, 0), BlockAt(4, 42, 0), BlockAt(3, 42, 0) });
-            Assert.StartsWith("NetPackageTeleportPlayer to Alice (171): position (0.5, 41.0, 0.5)", Assert.Single(Logged("NetPackageTeleportPlayer")));
+            Assert.StartsWith("NetPackageTeleportPlayer to Alice (171): position (0.5, 41.0, 0.5)", Assert.Single(StandIn.Logged("NetPackageTeleportPlayer")));
         }
 
         [Fact]
@@ -53,7 +48,7 @@ namespace MischiefMaker.Tests
             Assert.Equal(new[] { "air", "air", "air", "terrDirt" }, new[] { BlockAt(1, 41, 1), BlockAt(0, 40, 0), BlockAt(0, 38, 0), BlockAt(0, 37, 0) });
             Assert.Equal(new[] { "air", "air" }, new[] { BlockAt(1, 41, -1), BlockAt(1, 42, -1) });
             Assert.DoesNotContain(new Vector3i(1, 41, 1), GameManager.Instance.persistentPlayers.m_lpBlockMap.Keys);
-            Assert.Empty(Logged("NetPackageTeleportPlayer"));
+            Assert.Empty(StandIn.Logged("NetPackageTeleportPlayer"));
         }
 
         [Fact]
@@ -66,7 +61,7 @@ namespace MischiefMaker.Tests
             Assert.Equal(new[] { "MMBlock: 1" }, StandIn.Run("mm-rbb 171 0,0,1 1"));
 
             Assert.Equal(new[] { "air", "air", "terrDirt" }, new[] { BlockAt(5, 42, 5), BlockAt(5, 41, 5), BlockAt(5, 40, 5) });
-            Assert.StartsWith("NetPackageTeleportPlayer to Alice (171): position (5.5, 41.0, 5.5)", Assert.Single(Logged("NetPackageTeleportPlayer")));
+            Assert.StartsWith("NetPackageTeleportPlayer to Alice (171): position (5.5, 41.0, 5.5)", Assert.Single(StandIn.Logged("NetPackageTeleportPlayer")));
         }
 
         [Fact]
@@ -78,7 +73,7 @@ namespace MischiefMaker.Tests
 
             Assert.Equal(new[] { "MMRemoveDoors: 4 rd1" }, StandIn.Run("mm-rd 171 1,1,3 5 rd1"));
 
-            Assert.Equal(6, Logged("Explosion").Count);
+            Assert.Equal(6, StandIn.Logged("Explosion").Count);
             Assert.Contains("Explosion at (0.0, 44.0, 0.0) (block 0,44,0) to all: blast 10, block damage 10 radius 1, entity damage 10 radius 1, particle 5", Log.Lines);
         }
 
@@ -89,7 +84,7 @@ namespace MischiefMaker.Tests
 
             StandIn.Run("mm-ring 171 8 250 2 100 2 10 buffX");
 
-            List<string> explosions = Logged("Explosion");
+            List<string> explosions = StandIn.Logged("Explosion");
             Assert.Equal(Enumerable.Range(-8, 17).Sum(x => Enumerable.Range(-8, 17).Count(z => Math.Floor(Math.Sqrt(x * x + z * z)) == 8)), explosions.Count);
             Assert.All(explosions, line => Assert.EndsWith("to all: blast 0, block damage 250 radius 2, entity damage 100 radius 2, particle 10, buffs buffX", line));
         }
@@ -104,7 +99,7 @@ namespace MischiefMaker.Tests
 
             Assert.Null(World.GetEntity(402));
             Assert.Contains("Entity Backpack 402 killed", Log.Lines);
-            Assert.Single(Logged("Explosion at (3.5, 41.0, 6.5)"));
+            Assert.Single(StandIn.Logged("Explosion at (3.5, 41.0, 6.5)"));
             Assert.IsType<EntityLootContainer>(World.GetEntity(403));
         }
 
@@ -138,11 +133,11 @@ namespace MischiefMaker.Tests
 
             Assert.Null(World.GetEntity(301));
             Assert.Null(World.Players.dict[172].AttachedToEntity);
-            Assert.Equal("Detach Bob (172) from vehicleMinibike (301) to all", Assert.Single(Logged("Detach")));
-            Assert.Single(Logged("NetPackageTeleportPlayer to Bob (172)"));
+            Assert.Equal("Detach Bob (172) from vehicleMinibike (301) to all", Assert.Single(StandIn.Logged("Detach")));
+            Assert.Single(StandIn.Logged("NetPackageTeleportPlayer to Bob (172)"));
             EntityLootContainer loot = Assert.IsType<EntityLootContainer>(World.GetEntity(403));
             Assert.Equal(new[] { "25x resourceWood", "1x gunPistol quality 3" }, loot.content.Select(stack => stack.ToString()));
-            Assert.StartsWith("Explosion at (60.5, 41.0, 20.5) (block 60,41,20) to all: blast 100, block damage 10 radius 5", Assert.Single(Logged("Explosion")));
+            Assert.StartsWith("Explosion at (60.5, 41.0, 20.5) (block 60,41,20) to all: blast 100, block damage 10 radius 5", Assert.Single(StandIn.Logged("Explosion")));
 
             Assert.Empty(StandIn.Run("mm-rv -1 v2"));
             Assert.Empty(World.Entities.list.OfType<EntityVehicle>());
@@ -166,7 +161,7 @@ namespace MischiefMaker.Tests
 
             Assert.Equal(new[] { "MMSetFuel: f1 success vehicleMinibike" }, StandIn.Run("mm-sf 301 50 f1"));
             Assert.Equal(500, ((EntityVehicle)World.GetEntity(301)).GetVehicle().fuel);
-            Assert.Equal(new[] { "NetPackageVehicleDataSync to all: vehicleMinibike (301) fuel 500 of 1000" }, Logged("NetPackageVehicleDataSync"));
+            Assert.Equal(new[] { "NetPackageVehicleDataSync to all: vehicleMinibike (301) fuel 500 of 1000" }, StandIn.Logged("NetPackageVehicleDataSync"));
 
             Assert.Equal(new[] { "MMSetFuel: f2 failed vehicleBicycle" }, StandIn.Run("mm-sf 302 50 f2"));
         }

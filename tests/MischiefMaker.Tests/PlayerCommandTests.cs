@@ -15,14 +15,6 @@ namespace MischiefMaker.Tests
             return Player(id).Buffs.ActiveBuffs.Select(buff => buff.BuffClass.Name).OrderBy(name => name).ToArray();
         }
 
-        /// <summary>
-        /// The log lines written since the mark, that start with the prefix.
-        /// </summary>
-        private static List<string> Logged(int mark, string prefix)
-        {
-            return Log.Lines.Skip(mark).Where(line => line.StartsWith(prefix)).ToList();
-        }
-
         [Fact]
         public void UpdatePlayerSetsTheNamedStateAndRemovesTheRest()
         {
@@ -79,16 +71,16 @@ namespace MischiefMaker.Tests
             Assert.Equal(new[] { "MMLog: Buff player failed for players not found: Carol" }, StandIn.Run("mm-bp 171,Bob,Carol buffHealing"));
             Assert.Equal(
                 new[] { "NetPackageConsoleCmdClient to Alice (171): command 'buff buffHealing'", "NetPackageConsoleCmdClient to Bob (172): command 'buff buffHealing'" },
-                Logged(0, "NetPackageConsoleCmdClient"));
+                StandIn.Logged("NetPackageConsoleCmdClient"));
 
             int mark = Log.Lines.Count;
             StandIn.Run("mm-bp 171 buffCoffee 0.3");
-            Assert.Empty(Logged(mark, "NetPackageConsoleCmdClient"));
-            for (int wait = 0; wait < 50 && Logged(mark, "NetPackageConsoleCmdClient").Count == 0; wait++)
+            Assert.Empty(StandIn.Logged("NetPackageConsoleCmdClient", mark));
+            for (int wait = 0; wait < 50 && StandIn.Logged("NetPackageConsoleCmdClient", mark).Count == 0; wait++)
             {
                 Thread.Sleep(100);
             }
-            Assert.Equal(new[] { "NetPackageConsoleCmdClient to Alice (171): command 'buff buffCoffee'" }, Logged(mark, "NetPackageConsoleCmdClient"));
+            Assert.Equal(new[] { "NetPackageConsoleCmdClient to Alice (171): command 'buff buffCoffee'" }, StandIn.Logged("NetPackageConsoleCmdClient", mark));
         }
 
         [Fact]
@@ -101,7 +93,7 @@ namespace MischiefMaker.Tests
             StandIn.Run("mm-tp 171 bedroll");
             StandIn.Run("mm-tp 171 enemy");
             StandIn.Run("mm-tp 171 player");
-            List<string> sent = Logged(0, "NetPackageTeleportPlayer");
+            List<string> sent = StandIn.Logged("NetPackageTeleportPlayer");
             Assert.Equal(ToAlice + "(10.5, 50.0, -19.5), rotation (0.0, 45.0, 0.0)", sent[0]);
             Assert.StartsWith(ToAlice + "(-4.0, 41.0, 2.0)", sent[1]);
             Assert.StartsWith(ToAlice + "(10.5, 41.0, 10.5)", sent[2]);
@@ -149,7 +141,7 @@ namespace MischiefMaker.Tests
                     "NetPackageEntityCollect to Alice (171): entity 404 (20x resourceWood) for player 171",
                     "NetPackageEntityCollect to Alice (171): entity 405 (1x gunKitBundle [modGunScope quality 5, modGunBarrel quality 5]) for player 171"
                 },
-                Logged(0, "NetPackageEntityCollect"));
+                StandIn.Logged("NetPackageEntityCollect"));
             Assert.Equal(13, GameManager.Instance.World.Entities.list.Count);
 
             Assert.Equal(new[] { "MMError: g2 1003 noSuchThing,other thing" }, StandIn.Run("mm-gi 171 resourceWood,noSuchThing,other+thing g2"));
@@ -165,7 +157,7 @@ namespace MischiefMaker.Tests
 
             Assert.Equal(
                 new[] { "Chat (Global) to all: [FF0000]MM: Hello all[-]", "Chat (Whisper) to Alice (171), Bob (172): [FFFFFF]MM: Psst, you two[-]" },
-                Logged(0, "Chat"));
+                StandIn.Logged("Chat"));
         }
 
         [Fact]
@@ -175,7 +167,7 @@ namespace MischiefMaker.Tests
 
             StandIn.Run("mm-ps 172 zombie+growl");
 
-            Assert.Equal(new[] { "Sound zombie growl at (64.5, 41.0, 20.5) to all" }, Logged(0, "Sound"));
+            Assert.Equal(new[] { "Sound zombie growl at (64.5, 41.0, 20.5) to all" }, StandIn.Logged("Sound"));
         }
 
         [Fact]
@@ -185,7 +177,7 @@ namespace MischiefMaker.Tests
 
             Assert.Equal(new[] { "MMLog: DayNightLength set to 90" }, StandIn.Run("mm-set daynightlength 90"));
             Assert.Equal(90, GameStats.Instance.values[EnumGameStats.DayNightLength]);
-            List<string> sent = Logged(0, "NetPackageGameStats");
+            List<string> sent = StandIn.Logged("NetPackageGameStats");
             Assert.Equal(2, sent.Count);
             Assert.StartsWith("NetPackageGameStats to Bob (172): DayNightLength=90,", sent[1]);
 
@@ -194,7 +186,7 @@ namespace MischiefMaker.Tests
             Assert.Equal(new[] { "MMLog: Set game stat failed. Error parsing value (yes)." }, StandIn.Run("mm-set AirDropMarker yes"));
             Assert.Equal(90, GameStats.Instance.values[EnumGameStats.DayNightLength]);
             Assert.Equal(true, GameStats.Instance.values[EnumGameStats.AirDropMarker]);
-            Assert.Equal(2, Logged(0, "NetPackageGameStats").Count);
+            Assert.Equal(2, StandIn.Logged("NetPackageGameStats").Count);
         }
 
         [Fact]

@@ -41,5 +41,16 @@ namespace MischiefMaker.Tests
         {
             return SdtdConsole.Instance.ExecuteLine(line);
         }
+
+        /// <summary>
+        /// The log lines that start with the prefix, from the line numbered mark on.
+        /// </summary>
+        public static List<string> Logged(string prefix, int mark = 0)
+        {
+            lock (Log.Lines)
+            {
+                return Log.Lines.Skip(mark).Where(line => line.StartsWith(prefix)).ToList();
+            }
+        }
     }
 }
