@@ -333,6 +333,10 @@ public class GameManager
             worldPosition, blockPosition.ToStringNoBlanks(), data.BlastPower, data.BlockDamage, data.BlockRadius,
             data.EntityDamage, data.EntityRadius, data.ParticleIndex,
             data.BuffActions == null ? "" : ", buffs " + string.Join(",", data.BuffActions));
+        if (removeBlock)
+        {
+            World.SetBlock(blockPosition, BlockValue.Air);
+        }
     }
 
     public void SetBlocksRPC(List<BlockChangeInfo> changes)

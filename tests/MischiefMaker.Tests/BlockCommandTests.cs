@@ -65,7 +65,7 @@ namespace MischiefMaker.Tests
         }
 
         [Fact]
-        public void RemoveDoorsExplodesDoorsAndSupportsInTheBoxCountingParents()
+        public void RemoveDoorsBlowsAwayDoorsAndSupportsInTheBoxCountingParents()
         {
             StandIn.Start();
             World.SetBlockRPC(0, new Vector3i(0, 44, 0), Block.GetBlockValue("woodSupport"));
@@ -73,7 +73,10 @@ namespace MischiefMaker.Tests
 
             Assert.Equal(new[] { "MMRemoveDoors: 4 rd1" }, StandIn.Run("mm-rd 171 1,1,3 5 rd1"));
 
-            Assert.Equal(6, StandIn.Logged("Explosion").Count);
+            Assert.Equal(4, StandIn.Logged("Explosion").Count);
+            Assert.Equal(new[] { "air", "air", "air", "air", "air", "air" }, new[] { BlockAt(1, 41, -1), BlockAt(1, 42, -1), BlockAt(-1, 41, -1), BlockAt(-1, 42, -1), BlockAt(-1, 41, 1), BlockAt(0, 44, 0) });
+            Assert.Equal(new[] { "keystoneBlock", "woodSupport" }, new[] { BlockAt(1, 41, 1), BlockAt(0, 45, 0) });
+            Assert.Equal(new[] { "MMRemoveDoors: 0 rd2" }, StandIn.Run("mm-rd 171 1,1,3 5 rd2"));
             Assert.Contains("Explosion at (0.0, 44.0, 0.0) (block 0,44,0) to all: blast 10, block damage 10 radius 1, entity damage 10 radius 1, particle 5", Log.Lines);
         }
 
