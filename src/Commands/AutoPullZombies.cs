@@ -42,8 +42,7 @@ namespace MischiefMaker.Commands
             StringBuilder autoPulled = new StringBuilder();
             StringBuilder removeAutoPull = new StringBuilder();
 
-            // Input format: player:id,id;player:id,... Each group must contain a colon, or
-            // indexing the id list throws.
+            // Input format: player:id,id;player:id,... A group without a colon has no ids.
             string[] playerEntityStrings = _params[0].Split(';');
             int distance = _params.Count > 1 ? _params[1].ParseInt(100) : 100;
             string transId = _params.Count > 2 ? _params[2] : "0";
@@ -53,7 +52,7 @@ namespace MischiefMaker.Commands
                 string[] playerAndEntities = playerEntityString.Split(':');
 
                 string playerId = playerAndEntities[0];
-                string[] entityIdStrings = playerAndEntities[1].Split(',');
+                string[] entityIdStrings = (playerAndEntities.Length > 1 ? playerAndEntities[1] : "").Split(',');
 
                 ClientInfo _clientInfo = ConsoleHelper.ParseParamIdOrName(playerId);
                 if (_clientInfo == null)
@@ -62,11 +61,10 @@ namespace MischiefMaker.Commands
                     continue;
                 }
 
-                // The dictionary indexer throws if the client's entity is not in the player list.
-                EntityPlayer playerEntity = GameManager.Instance.World.Players.dict[_clientInfo.entityId];
+                GameManager.Instance.World.Players.dict.TryGetValue(_clientInfo.entityId, out EntityPlayer playerEntity);
                 if (playerEntity == null)
                 {
-                    SdtdConsole.Instance.Output("MMLog: Autopull action failed. Player ({0}) not found.", _params[0]);
+                    SdtdConsole.Instance.Output("MMLog: Autopull action failed. Player ({0}) not found.", playerId);
                     continue;
                 }
 

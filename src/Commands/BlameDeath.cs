@@ -51,7 +51,7 @@ namespace MischiefMaker.Commands
                 return;
             }
 
-            EntityPlayer testPlayer = GameManager.Instance.World.Players.dict[testClient.entityId];
+            GameManager.Instance.World.Players.dict.TryGetValue(testClient.entityId, out EntityPlayer testPlayer);
             if (testPlayer == null)
             {
                 SdtdConsole.Instance.Output("MMLog: Blame death failed. Player ({0}) not found.", playerIdToTest);

@@ -156,7 +156,7 @@ namespace MischiefMaker.Commands
                 return;
             }
 
-            EntityPlayer receiverEntity = GameManager.Instance.World.Players.dict[receiver.entityId];
+            GameManager.Instance.World.Players.dict.TryGetValue(receiver.entityId, out EntityPlayer receiverEntity);
             if (receiverEntity == null)
             {
                 SdtdConsole.Instance.Output("MMLog: Place block above failed. Player ({0}) not found.", _params[0]);
@@ -302,7 +302,7 @@ namespace MischiefMaker.Commands
                 return;
             }
 
-            EntityPlayer receiverEntity = GameManager.Instance.World.Players.dict[receiver.entityId];
+            GameManager.Instance.World.Players.dict.TryGetValue(receiver.entityId, out EntityPlayer receiverEntity);
             if (receiverEntity == null)
             {
                 SdtdConsole.Instance.Output("MMLog: Remove loot failed. Player ({0}) not found.", _params[0]);
@@ -402,7 +402,7 @@ namespace MischiefMaker.Commands
                 return;
             }
 
-            EntityPlayer receiverEntity = GameManager.Instance.World.Players.dict[receiver.entityId];
+            GameManager.Instance.World.Players.dict.TryGetValue(receiver.entityId, out EntityPlayer receiverEntity);
             if (receiverEntity == null)
             {
                 SdtdConsole.Instance.Output("MMLog: Remove blocks failed. Player ({0}) not found.", _params[0]);
@@ -519,7 +519,7 @@ namespace MischiefMaker.Commands
                 return;
             }
 
-            EntityPlayer receiverEntity = GameManager.Instance.World.Players.dict[receiver.entityId];
+            GameManager.Instance.World.Players.dict.TryGetValue(receiver.entityId, out EntityPlayer receiverEntity);
             if (receiverEntity == null)
             {
                 SdtdConsole.Instance.Output("MMLog: Remove blocks failed. Player ({0}) not found.", _params[0]);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Threading.Tasks;
 
 namespace MischiefMaker.Commands
@@ -47,7 +48,7 @@ namespace MischiefMaker.Commands
                 {
                     // Delay is given in seconds with fractions, for example 1.5 becomes 1500 ms;
                     // an unparsable value means no delay.
-                    delay = (int)((float.Parse(_params[2]) * 1000));
+                    delay = (int)((float.Parse(_params[2], CultureInfo.InvariantCulture) * 1000));
                 }
                 catch(FormatException)
                 {

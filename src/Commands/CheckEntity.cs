@@ -36,8 +36,7 @@ namespace MischiefMaker.Commands
                 return;
             }
 
-            // Player ids must be plain integers; int.Parse throws on anything else, such as a
-            // name.
+            // Player ids must be plain integers; anything else, such as a name, finds no player.
             string[] playerIds = _params[0].Split(',');
             string[] entityIds = _params.Count > 1 ? _params[1].Split(',') : null;
 
@@ -49,13 +48,13 @@ namespace MischiefMaker.Commands
                 {
                     playerBuilder.Append(";");
                 }
-                int intPlayerId = int.Parse(playerId);
+                int intPlayerId = playerId.ParseInt();
                 // Ids absent from the player table add nothing, so the output can hold fewer
                 // players than were asked for; a ";" is still added for them, which can leave
                 // stray separators.
                 if (GameManager.Instance.World.Players.dict.ContainsKey(intPlayerId))
                 {
-                    EntityPlayer player = GameManager.Instance.World.Players.dict[int.Parse(playerId)];
+                    EntityPlayer player = GameManager.Instance.World.Players.dict[intPlayerId];
                     if (player != null)
                     {
                         playerBuilder.Append(playerId);

@@ -45,9 +45,7 @@ namespace MischiefMaker.Commands
                 return;
             }
 
-            // The dict indexer is used directly, so an entity id missing from the player map
-            // throws here rather than reaching the null check below.
-            EntityPlayer entityPlayer = GameManager.Instance.World.Players.dict[player.entityId];
+            GameManager.Instance.World.Players.dict.TryGetValue(player.entityId, out EntityPlayer entityPlayer);
             if (entityPlayer == null)
             {
                 SdtdConsole.Instance.Output(string.Format("MMLog: Clear bedroll action failed. Player ({0}) not found.", playerId));

@@ -47,15 +47,14 @@ namespace MischiefMaker.Commands
             EntityVehicle vehicle = e as EntityVehicle;
             if (vehicle != null)
             {
-                // Damage is 110% of current health minus one, so 100 health gives 109.
-                int damage = (int)(vehicle.Health * 1.1 - 1.0);
+                // Damage is 110% of current health plus one, so 100 health gives 111.
+                int damage = (int)(vehicle.Health * 1.1 + 1.0);
                 e.DamageEntity(new DamageSource(EnumDamageSource.External, EnumDamageTypes.VehicleInside), damage, true, 1f);
                 SdtdConsole.Instance.Output("MMDamageVehicle: {0} {1}", transId, e.GetDebugName());
             }
             else
             {
-                // If the id matches no entity, e is null and this line throws.
-                SdtdConsole.Instance.Output("MMError: {0} Entity ({1}) is not a vehicle: {2}", transId, e.entityId, e.entityClass);
+                SdtdConsole.Instance.Output("MMError: {0} Entity ({1}) is not a vehicle: {2}", transId, entityId, e?.entityClass);
             }
         }
     }

@@ -53,9 +53,7 @@ namespace MischiefMaker.Commands
                 return;
             }
 
-            // Throws when the id isn't in the dictionary, so the null check after it only catches
-            // stored nulls.
-            EntityPlayer entityPlayer = GameManager.Instance.World.Players.dict[clientInfo.entityId];
+            GameManager.Instance.World.Players.dict.TryGetValue(clientInfo.entityId, out EntityPlayer entityPlayer);
             if (entityPlayer == null)
             {
                 SdtdConsole.Instance.Output("MMLog: Give item failed. Player ({0}) not found.", playerId);

@@ -90,8 +90,8 @@ namespace MischiefMaker.Commands
                 // Sorts ascending by health, so the weakest entities are killed first.
                 entities.Sort((e1, e2) => e1.Health.CompareTo(e2.Health));
                 // Rounds up, so any percent above zero kills at least one entity: 10 entities at
-                // 25% gives ceil(2.5) = 3. A percent over 100 would index past the list.
-                int enemyCount = (int)Math.Ceiling(entities.Count * (percentToRemove / 100f));
+                // 25% gives ceil(2.5) = 3. A percent over 100 kills them all.
+                int enemyCount = Math.Min(entities.Count, (int)Math.Ceiling(entities.Count * (percentToRemove / 100f)));
 
                 for (int i = 0; i < enemyCount; i++)
                 {

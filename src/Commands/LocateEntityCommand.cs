@@ -47,8 +47,7 @@ namespace MischiefMaker.Commands
                 return;
             }
 
-            // The dictionary indexer throws if the client's entity is not in the player list.
-            EntityPlayer playerEntity = GameManager.Instance.World.Players.dict[_clientInfo.entityId];
+            GameManager.Instance.World.Players.dict.TryGetValue(_clientInfo.entityId, out EntityPlayer playerEntity);
             if (playerEntity == null)
             {
                 SdtdConsole.Instance.Output("MMLog: Locate entity action failed. Player ({0}) not found.", _params[0]);

@@ -62,7 +62,7 @@ namespace MischiefMaker.Commands
                 return;
             }
 
-            EntityPlayer playerEntity = GameManager.Instance.World.Players.dict[player.entityId];
+            GameManager.Instance.World.Players.dict.TryGetValue(player.entityId, out EntityPlayer playerEntity);
             if (playerEntity == null)
             {
                 SdtdConsole.Instance.Output("MMLog: Place block failed. Player ({0}) not found.", _params[0]);

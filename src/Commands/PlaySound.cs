@@ -46,7 +46,12 @@ namespace MischiefMaker.Commands
                 return;
             }
 
-            EntityPlayer player = GameManager.Instance.World.Players.dict[client.entityId];
+            GameManager.Instance.World.Players.dict.TryGetValue(client.entityId, out EntityPlayer player);
+            if (player == null)
+            {
+                SdtdConsole.Instance.Output("MMLog: Unable to play sound. Player ({0}) not found.", param1);
+                return;
+            }
             // The sound is placed one second ahead along the player's movement so it is heard
             // where they are heading.
             Vector3 pos = player.position + player.GetVelocityPerSecond();

@@ -59,7 +59,7 @@ namespace MischiefMaker.Commands
                 return;
             }
 
-            EntityPlayer pullPlayer = GameManager.Instance.World.Players.dict[pullClient.entityId];
+            GameManager.Instance.World.Players.dict.TryGetValue(pullClient.entityId, out EntityPlayer pullPlayer);
             if (pullPlayer == null)
             {
                 SdtdConsole.Instance.Output("MMLog: Pull zombies failed. Player ({0}) not found.", _params[0]);
@@ -82,11 +82,10 @@ namespace MischiefMaker.Commands
                         if (distance >= SAFE_DISTANCE && (minDistance <= 0 || distance <= minDistance))
                         {
                             var dist = curZombie.position - pullPlayer.position;
-                            // The new offset is a tenth of the old one, capped at 10 per axis; the
-                            // cap applies only to the positive side, so large negative offsets are
-                            // kept whole.
-                            float dx = Math.Min(10, dist.x * .1f);
-                            float dy = Math.Min(10, dist.z * .1f);
+                            // The new offset is a tenth of the old one, capped at 10 either way
+                            // per axis.
+                            float dx = Math.Max(-10, Math.Min(10, dist.x * .1f));
+                            float dy = Math.Max(-10, Math.Min(10, dist.z * .1f));
                             double dl = Math.Sqrt(dx * dx + dy * dy);
                             // Short offsets are stretched to the safe distance: an offset of (2,0)
                             // becomes (5,0).

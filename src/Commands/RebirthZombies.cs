@@ -42,9 +42,8 @@ namespace MischiefMaker.Commands
             {
                 foreach (string pi in _params[0].Split(','))
                 {
-                    // Names are compared unescaped, although the output escapes spaces as plus
-                    // signs.
-                    excludedEntityCodes.Add(pi);
+                    // Plus signs stand for spaces, as in the output.
+                    excludedEntityCodes.Add(pi.Replace("+", " "));
                 }
             }
 

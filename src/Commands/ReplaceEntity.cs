@@ -97,16 +97,16 @@ namespace MischiefMaker.Commands
             foreach (Spawn spawn in spawnsToReplace)
             {
                 int entityId = EntityFactory.nextEntityID++;
-                // The old creature is removed before the new one is created; if the new one turns
-                // out not to be alive, the old one is still gone and nothing is reported for it.
-                GameManager.Instance.World.RemoveEntity(spawn.replacementEntityId, EnumRemoveEntityReason.Unloaded);
-
                 var newEntityObj = (EntityFactory.CreateEntity(EntityClass.FromString(spawn.entityCode), entityId, spawn.position, spawn.rotation));
                 var newEntityAlive = newEntityObj as EntityAlive;
                 if (newEntityAlive == null)
                 {
                     continue;
                 }
+
+                // The old creature is removed only once its replacement is there; if the new one
+                // is not alive, the old one stays and nothing is reported for it.
+                GameManager.Instance.World.RemoveEntity(spawn.replacementEntityId, EnumRemoveEntityReason.Unloaded);
 
                 newEntityAlive.SetSpawnerSource(EnumSpawnerSource.Dynamic);
                 if (attackTargetPlayer != null)

@@ -44,7 +44,7 @@ namespace MischiefMaker.Commands
                 return;
             }
 
-            EntityPlayer player = GameManager.Instance.World.Players.dict[cInfo.entityId];
+            GameManager.Instance.World.Players.dict.TryGetValue(cInfo.entityId, out EntityPlayer player);
             if (player == null)
             {
                 SdtdConsole.Instance.Output("MMLog: Rotate player failed. Invalid player ID ({0})", _params[0]);

@@ -77,7 +77,7 @@ namespace MischiefMaker.Commands
                     {
                         entityClass = EntityClass.FromString("item"),
                         id = EntityFactory.nextEntityID++,
-                        itemStack = new ItemStack(item, 2),
+                        itemStack = new ItemStack(item, 1),
                         pos = pos,
                         lifetime = 60
                     }));
@@ -141,7 +141,7 @@ namespace MischiefMaker.Commands
                             if (info == null) {
                                 SdtdConsole.Instance.Output("MMLog: Player ({0}) not recognized.", id);
                             } else {
-                                var entity = GameManager.Instance.World.Players.dict[info.entityId];
+                                GameManager.Instance.World.Players.dict.TryGetValue(info.entityId, out EntityPlayer entity);
                                 if (entity == null) {
                                     SdtdConsole.Instance.Output("MMLog: Player ({0}) not recognized.", id);
                                 } else if (entity.IsAlive()) {

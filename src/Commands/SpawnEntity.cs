@@ -220,8 +220,8 @@ namespace MischiefMaker.Commands
             {
                 return null;
             }
-            // Throws if the entity id is missing from the dictionary, rather than returning null.
-            return GameManager.Instance.World.Players.dict[clientInfo.entityId];
+            GameManager.Instance.World.Players.dict.TryGetValue(clientInfo.entityId, out EntityPlayer player);
+            return player;
         }
 
         private List<Spawn> GetSpawns(EntityPlayer player, string actionDefinition, int multiplier, int spawnMode, string spawnParam)
@@ -257,9 +257,8 @@ namespace MischiefMaker.Commands
             {
                 string[] parts = actionStr.Split(':');
                 string entityCode = parts[0];
-                // int.Parse throws on a non-numeric count, unlike the MMUtils.ParseInt fallbacks
-                // used elsewhere.
-                int count = (parts.Length > 1 ? int.Parse(parts[1]) : 1) * multiplier;
+                // A count that is not a number counts as 1, the same as no count.
+                int count = (parts.Length > 1 ? MMUtils.ParseInt(parts[1], 1) : 1) * multiplier;
                 actions.Add(new SpawnAction(entityCode, count));
                 totalCount += count;
             }
@@ -441,9 +440,8 @@ namespace MischiefMaker.Commands
                     break;
 
                 case SPAWN_MODE_OUTSIDE:
-                    // Throws when no "@" parameter was given, because spawnParam is then null. The
-                    // expected form is "distance,x,z".
-                    string[] outsideSpawnParts = spawnParam.Split(',');
+                    // The expected form is "distance,x,z"; without it nothing is spawned.
+                    string[] outsideSpawnParts = (spawnParam ?? "").Split(',');
                     if (outsideSpawnParts.Length > 2)
                     {
                         double xOffset = 0;

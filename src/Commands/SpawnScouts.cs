@@ -53,7 +53,7 @@ namespace MischiefMaker.Commands
                 return;
             }
 
-            EntityPlayer spawnPlayer = GameManager.Instance.World.Players.dict[spawnClient.entityId];
+            GameManager.Instance.World.Players.dict.TryGetValue(spawnClient.entityId, out EntityPlayer spawnPlayer);
             if (spawnPlayer == null)
             {
                 SdtdConsole.Instance.Output("MMLog: Spawn scouts failed. Player ({0}) not found.", _params[0]);

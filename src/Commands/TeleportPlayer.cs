@@ -33,9 +33,8 @@ namespace MischiefMaker.Commands
 
         public override void Execute(List<string> _params, CommandSenderInfo _senderInfo)
         {
-            // At least a player and a target are needed; exactly three arguments falls through
-            // both branches below and teleports to the origin.
-            if (_params.Count < 2)
+            // A player and a target are needed: one word, or at least three coordinates.
+            if (_params.Count < 2 || _params.Count == 3)
             {
                 SdtdConsole.Instance.Output("MMLog: Teleport player failed. Invalid number of arguments.");
                 return;
@@ -48,10 +47,9 @@ namespace MischiefMaker.Commands
                 );
                 return;
             }
-            // Indexes the world's player dictionary directly, so the resolved client must already
-            // have a spawned entity.
-            EntityPlayer playerEntity = GameManager.Instance.World.Players.dict[player.entityId];
-            if (playerEntity.IsDead())
+            // A client whose entity has not spawned counts as not alive.
+            GameManager.Instance.World.Players.dict.TryGetValue(player.entityId, out EntityPlayer playerEntity);
+            if (playerEntity == null || playerEntity.IsDead())
             {
                 SdtdConsole.Instance.Output("MMLog: Teleport player failed. Player ({0}) is not alive.", _params[0]);
                 return;
@@ -168,12 +166,12 @@ namespace MischiefMaker.Commands
                 else
                 {
                     ClientInfo otherPlayer = ConsoleHelper.ParseParamIdOrName(_params[1], true, false);
-                    if (otherPlayer == null)
+                    if (otherPlayer == null || !GameManager.Instance.World.Players.dict.TryGetValue(otherPlayer.entityId, out EntityPlayer otherEntity))
                     {
                         SdtdConsole.Instance.Output("MMLog: Teleport player failed. Player ({0}) not recognized.", _params[1]);
                         return;
                     }
-                    destination = GameManager.Instance.World.Players.dict[otherPlayer.entityId].GetPosition();
+                    destination = otherEntity.GetPosition();
                     // Offset by 1 up and 1 along z so the player lands beside the other player
                     // instead of inside them.
                     destination.y = destination.y + 1;

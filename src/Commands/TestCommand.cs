@@ -41,7 +41,7 @@ namespace MischiefMaker.Commands
                 SdtdConsole.Instance.Output("MMLog: Test action failed. Player (" + _params[0] + ") not recognized.");
                 return;
             }
-            EntityPlayer player = GameManager.Instance.World.Players.dict[playerId.entityId];
+            GameManager.Instance.World.Players.dict.TryGetValue(playerId.entityId, out EntityPlayer player);
             if (player == null)
             {
                 SdtdConsole.Instance.Output("MMLog: Test action failed. Player (" + _params[0] + ") not found.");

@@ -34,14 +34,14 @@ namespace MischiefMaker.Commands
                 return;
             }
 
-            // The format is "entityId:def,def;entityId:def,...". Each entry needs a colon, or
-            // indexing part [1] throws. Unknown entity ids are skipped without a message.
+            // The format is "entityId:def,def;entityId:def,...". An entry without a colon has no
+            // defs. Unknown entity ids are skipped without a message.
             string[] playerBuffList = _params[0].Split(';');
             foreach (string playerBuff in playerBuffList)
             {
                 string[] playerBuffParts = playerBuff.Split(':');
                 string playerId = playerBuffParts[0];
-                string playerBuffDef = playerBuffParts[1];
+                string playerBuffDef = playerBuffParts.Length > 1 ? playerBuffParts[1] : "";
                 int entityId = MMUtils.ParseInt(playerId, 0);
                 if (GameManager.Instance.World.Players.dict.ContainsKey(entityId))
                 {

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Globalization;
 using System.Collections.Generic;
 
 using UnityEngine;
@@ -211,7 +212,7 @@ namespace MischiefMaker.Common
         {
             // Uses one decimal per axis with no spaces, for example "12.3,64.0,-5.5", so the
             // output reads as a single token.
-            return string.Format("{0:f1},{1:f1},{2:f1}", position.x, position.y, position.z);
+            return string.Format(CultureInfo.InvariantCulture, "{0:f1},{1:f1},{2:f1}", position.x, position.y, position.z);
         }
 
         /// <summary>

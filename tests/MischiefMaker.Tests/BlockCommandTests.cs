@@ -155,6 +155,7 @@ namespace MischiefMaker.Tests
             Assert.True(World.GetEntity(301).IsDead());
             Assert.Equal(new[] { "MMError: t8 Entity (201) is not a vehicle: " + EntityClass.FromString("zombieBoe") }, StandIn.Run("mm-dv 201 50 t8"));
             Assert.True(World.GetEntity(201).IsAlive());
+            Assert.Equal(new[] { "MMError: t9 Entity (999) is not a vehicle: " }, StandIn.Run("mm-dv 999 50 t9"));
         }
 
         [Fact]

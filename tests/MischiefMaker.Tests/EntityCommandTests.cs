@@ -129,6 +129,12 @@ namespace MischiefMaker.Tests
             Assert.InRange(Vector3.Distance(Alive(202).position, World.Players.dict[171].position), 2, 15);
             Assert.InRange(Alive(205).position.x - World.Players.dict[172].position.x, 6, 17);
             Assert.Same(World.Players.dict[172], Alive(205).attackTarget);
+
+            // A connected player with no entity in the world is skipped; the others are pulled.
+            StandIn.Run("mm-de 171");
+            Assert.Equal(
+                new[] { "MMLog: Autopull action failed. Player (171) not found.", "MMAutoPull: a2 172:203" },
+                StandIn.Run("mm-autopull 171:202;172:203 20 a2"));
         }
 
         [Fact]
@@ -222,6 +228,9 @@ namespace MischiefMaker.Tests
             Assert.Equal(
                 new[] { "MMCheck: 171:0.5,41.0,0.5:12:34;172:60.5,41.0,20.5:7:18 201:a,204:d,999:v" },
                 StandIn.Run("mm-check 171,172 201,204,999"));
+            Assert.Equal(
+                new[] { "MMCheck: 171:0.5,41.0,0.5:12:34;172:60.5,41.0,20.5:7:18 201:a" },
+                StandIn.RunIn("de-DE", "mm-check Carol,171,172 201"));
         }
 
         [Fact]
@@ -269,6 +278,7 @@ namespace MischiefMaker.Tests
             List<EntityItem> items = World.Entities.list.OfType<EntityItem>().ToList();
             Assert.Equal(12, items.Count);
             Assert.All(items, item => Assert.Equal("thrownTimedCharge", item.itemStack.itemValue.ToString()));
+            Assert.All(items, item => Assert.Equal(1, item.itemStack.count));
         }
     }
 }

@@ -74,9 +74,9 @@ namespace MischiefMaker.Tests
                 StandIn.Logged("NetPackageConsoleCmdClient"));
 
             int mark = Log.Lines.Count;
-            StandIn.Run("mm-bp 171 buffCoffee 0.3");
+            StandIn.RunIn("de-DE", "mm-bp 171 buffCoffee 0.3");
             Assert.Empty(StandIn.Logged("NetPackageConsoleCmdClient", mark));
-            for (int wait = 0; wait < 50 && StandIn.Logged("NetPackageConsoleCmdClient", mark).Count == 0; wait++)
+            for (int wait = 0; wait < 20 && StandIn.Logged("NetPackageConsoleCmdClient", mark).Count == 0; wait++)
             {
                 Thread.Sleep(100);
             }
@@ -89,6 +89,7 @@ namespace MischiefMaker.Tests
             StandIn.Start();
             const string ToAlice = "NetPackageTeleportPlayer to Alice (171): position ";
 
+            Assert.Equal(new[] { "MMLog: Teleport player failed. Invalid number of arguments." }, StandIn.Run("mm-tp 171 10 50"));
             StandIn.Run("mm-tp 171 10 50 -20 45");
             StandIn.Run("mm-tp 171 bedroll");
             StandIn.Run("mm-tp 171 enemy");

@@ -1,3 +1,4 @@
+using System.Globalization;
 using Xunit;
 
 // The stand-in's game state is static: tests run one at a time.
@@ -40,6 +41,23 @@ namespace MischiefMaker.Tests
         public static List<string> Run(string line)
         {
             return SdtdConsole.Instance.ExecuteLine(line);
+        }
+
+        /// <summary>
+        /// Runs a command line as Run does, on a server set to the named culture.
+        /// </summary>
+        public static List<string> RunIn(string culture, string line)
+        {
+            CultureInfo current = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo(culture);
+            try
+            {
+                return Run(line);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = current;
+            }
         }
 
         /// <summary>
