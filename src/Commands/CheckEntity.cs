@@ -44,16 +44,15 @@ namespace MischiefMaker.Commands
 
             foreach (string playerId in playerIds)
             {
-                if (playerBuilder.Length > 0)
-                {
-                    playerBuilder.Append(";");
-                }
                 int intPlayerId = playerId.ParseInt();
-                // Ids absent from the player table add nothing, so the output can hold fewer
-                // players than were asked for; a ";" is still added for them, which can leave
-                // stray separators.
+                // Ids absent from the player table add nothing, separator included, so the output
+                // can hold fewer players than were asked for.
                 if (GameManager.Instance.World.Players.dict.ContainsKey(intPlayerId))
                 {
+                    if (playerBuilder.Length > 0)
+                    {
+                        playerBuilder.Append(";");
+                    }
                     EntityPlayer player = GameManager.Instance.World.Players.dict[intPlayerId];
                     if (player != null)
                     {
