@@ -54,14 +54,14 @@ namespace MischiefMaker.Commands
                 string playerId = playerAndEntities[0];
                 string[] entityIdStrings = (playerAndEntities.Length > 1 ? playerAndEntities[1] : "").Split(',');
 
-                ClientInfo _clientInfo = ConsoleHelper.ParseParamIdOrName(playerId);
-                if (_clientInfo == null)
+                ClientInfo clientInfo = ConsoleHelper.ParseParamIdOrName(playerId);
+                if (clientInfo == null)
                 {
                     SdtdConsole.Instance.Output("MMLog: Autopull action failed. Player ({0}) not recognized.", playerId);
                     continue;
                 }
 
-                GameManager.Instance.World.Players.dict.TryGetValue(_clientInfo.entityId, out EntityPlayer playerEntity);
+                GameManager.Instance.World.Players.dict.TryGetValue(clientInfo.entityId, out EntityPlayer playerEntity);
                 if (playerEntity == null)
                 {
                     SdtdConsole.Instance.Output("MMLog: Autopull action failed. Player ({0}) not found.", playerId);

@@ -451,9 +451,9 @@ namespace MischiefMaker.Commands
                 {
                     int z = zPosition + indexZ;
                     // The box spans from -yHeight to +yHeight around the player's feet.
-                    for (int indexB = -yHeight; indexB <= yHeight; indexB++)
+                    for (int indexY = -yHeight; indexY <= yHeight; indexY++)
                     {
-                        Vector3i position = new Vector3i(x, yPosition + indexB, z);
+                        Vector3i position = new Vector3i(x, yPosition + indexY, z);
                         BlockValue block = world.GetBlock(position);
 
                         if (block.Block is BlockDoor ||

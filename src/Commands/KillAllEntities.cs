@@ -72,7 +72,7 @@ namespace MischiefMaker.Commands
                 }
             }
 
-            StringBuilder cl = new StringBuilder();
+            StringBuilder killedEntities = new StringBuilder();
             if (percentToRemove == -1)
             {
                 foreach (EntityAlive entity in entities)
@@ -80,9 +80,9 @@ namespace MischiefMaker.Commands
                     // 99999 suicide damage from an external source is used as a kill.
                     entity.DamageEntity(new DamageSource(EnumDamageSource.External, EnumDamageTypes.Suicide), 99999, false, 1f);
 
-                    if (cl.Length > 0) cl.Append(",");
+                    if (killedEntities.Length > 0) killedEntities.Append(",");
                     var escapedEntityName = entity.EntityName.Replace(" ", "+");
-                    cl.Append(escapedEntityName).Append(":").Append(entity.entityId);
+                    killedEntities.Append(escapedEntityName).Append(":").Append(entity.entityId);
                 }
             }
             else
@@ -98,9 +98,9 @@ namespace MischiefMaker.Commands
                     EntityAlive entity = entities[i];
                     entity.DamageEntity(new DamageSource(EnumDamageSource.External, EnumDamageTypes.Suicide), 99999, false, 1f);
 
-                    if (cl.Length > 0) cl.Append(",");
+                    if (killedEntities.Length > 0) killedEntities.Append(",");
                     var escapedEntityName = entity.EntityName.Replace(" ", "+");
-                    cl.Append(escapedEntityName).Append(":").Append(entity.entityId);
+                    killedEntities.Append(escapedEntityName).Append(":").Append(entity.entityId);
                 }
             }
 
@@ -112,7 +112,7 @@ namespace MischiefMaker.Commands
                 GameManager.Instance.World.RemoveEntity(entity.entityId, EnumRemoveEntityReason.Unloaded);
             }
 
-            SdtdConsole.Instance.Output("MMKillAll: {0} {1} {2}", transId, percentToRemove, cl.ToString());
+            SdtdConsole.Instance.Output("MMKillAll: {0} {1} {2}", transId, percentToRemove, killedEntities.ToString());
         }
     }
 }

@@ -40,14 +40,14 @@ namespace MischiefMaker.Commands
             // The transaction id defaults to the player id when it is not given.
             string transId = (_params.Count > 2 ? _params[2] : playerId);
 
-            ClientInfo _clientInfo = ConsoleHelper.ParseParamIdOrName(playerId);
-            if (_clientInfo == null)
+            ClientInfo clientInfo = ConsoleHelper.ParseParamIdOrName(playerId);
+            if (clientInfo == null)
             {
                 SdtdConsole.Instance.Output("MMLog: Locate entity action failed. Player ({0}) not recognized.", _params[0]);
                 return;
             }
 
-            GameManager.Instance.World.Players.dict.TryGetValue(_clientInfo.entityId, out EntityPlayer playerEntity);
+            GameManager.Instance.World.Players.dict.TryGetValue(clientInfo.entityId, out EntityPlayer playerEntity);
             if (playerEntity == null)
             {
                 SdtdConsole.Instance.Output("MMLog: Locate entity action failed. Player ({0}) not found.", _params[0]);

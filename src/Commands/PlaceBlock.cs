@@ -106,7 +106,7 @@ namespace MischiefMaker.Commands
             }
 
             System.Random random = new System.Random();
-            List<BlockChangeInfo> output2 = new List<BlockChangeInfo>();
+            List<BlockChangeInfo> blockChanges = new List<BlockChangeInfo>();
             
             foreach (string position in dropPositions.Split(';'))
             {
@@ -130,7 +130,7 @@ namespace MischiefMaker.Commands
                     Vector3i nextPosition = GetPosition(playerPosition, newPositionX, newPositionZ);
                     for (int i = 0; i < height; i++)
                     {
-                        output2.Add(new BlockChangeInfo(nextPosition, nextBlock, false, false));
+                        blockChanges.Add(new BlockChangeInfo(nextPosition, nextBlock, false, false));
                         if (output.Length > 0)
                         {
                             output.Append(";");
@@ -143,7 +143,7 @@ namespace MischiefMaker.Commands
                 }
             }
 
-            return output2;
+            return blockChanges;
         }
 
         /// <summary>
@@ -154,37 +154,37 @@ namespace MischiefMaker.Commands
         private static Vector3i GetPosition(UnityEngine.Vector3 position, int xOffset, int zOffset)
         {
             World world = GameManager.Instance.World;
-            int num = (int)position.y;
+            int startAtY = (int)position.y;
             int startAtX = Utils.Fastfloor(position.x);
             int startAtZ = Utils.Fastfloor(position.z);
-            Vector3i direction = new Vector3i(startAtX + xOffset, num, startAtZ + zOffset);
-            Vector3i directionUp = new Vector3i(startAtX + xOffset, num, startAtZ + zOffset);
+            Vector3i blockPosition = new Vector3i(startAtX + xOffset, startAtY, startAtZ + zOffset);
+            Vector3i blockPositionUp = new Vector3i(startAtX + xOffset, startAtY, startAtZ + zOffset);
             for (int i = 1; i > -10; i--)
             {
-                direction.y = num + i;
-                directionUp.y = num + i + 1;
-                BlockValue block = world.GetBlock(direction);
-                BlockValue blockUp = world.GetBlock(directionUp);
-                Block blockDirection = Block.list[block.type];
-                Block blockDirectionUp = Block.list[blockUp.type];
-                if (blockDirection.IsCollideMovement && !blockDirectionUp.IsCollideMovement)
+                blockPosition.y = startAtY + i;
+                blockPositionUp.y = startAtY + i + 1;
+                BlockValue block = world.GetBlock(blockPosition);
+                BlockValue blockUp = world.GetBlock(blockPositionUp);
+                Block blockType = Block.list[block.type];
+                Block blockUpType = Block.list[blockUp.type];
+                if (blockType.IsCollideMovement && !blockUpType.IsCollideMovement)
                 {
-                    return directionUp;
+                    return blockPositionUp;
                 }
             }
             // When the scan finds nothing, it starts at terrain height and climbs until a
             // non-solid block, capped at y 250.
-            direction.y = GameManager.Instance.World.GetTerrainHeight(direction.x, direction.z);
-            BlockValue block2 = world.GetBlock(direction);
-            Block block2Direction = Block.list[block2.type];
-            while (block2Direction.IsCollideMovement && direction.y < 250)
+            blockPosition.y = GameManager.Instance.World.GetTerrainHeight(blockPosition.x, blockPosition.z);
+            BlockValue block2 = world.GetBlock(blockPosition);
+            Block block2Type = Block.list[block2.type];
+            while (block2Type.IsCollideMovement && blockPosition.y < 250)
             {
-                direction.y++;
-                block2 = world.GetBlock(direction);
-                block2Direction = Block.list[block2.type];
+                blockPosition.y++;
+                block2 = world.GetBlock(blockPosition);
+                block2Type = Block.list[block2.type];
             }
 
-            return direction;
+            return blockPosition;
         }
     }
 }

@@ -35,28 +35,28 @@ namespace MischiefMaker.Commands
                 return;
             }
 
-            string param1 = _params[0]; // player to play sound
+            string playerId = _params[0];
             // "+" stands for a space in sound names.
-            string param2 = _params.Count > 1 ? _params[1].Replace("+", " ") : "zombiefemalescoutalert";
+            string soundName = _params.Count > 1 ? _params[1].Replace("+", " ") : "zombiefemalescoutalert";
 
-            ClientInfo client = ConsoleHelper.ParseParamIdOrName(param1);
+            ClientInfo client = ConsoleHelper.ParseParamIdOrName(playerId);
             if (client == null)
             {
-                SdtdConsole.Instance.Output("MMLog: Unable to play sound. Player ({0}) not recognized.", param1);
+                SdtdConsole.Instance.Output("MMLog: Unable to play sound. Player ({0}) not recognized.", playerId);
                 return;
             }
 
             GameManager.Instance.World.Players.dict.TryGetValue(client.entityId, out EntityPlayer player);
             if (player == null)
             {
-                SdtdConsole.Instance.Output("MMLog: Unable to play sound. Player ({0}) not found.", param1);
+                SdtdConsole.Instance.Output("MMLog: Unable to play sound. Player ({0}) not found.", playerId);
                 return;
             }
             // The sound is placed one second ahead along the player's movement so it is heard
             // where they are heading.
             Vector3 pos = player.position + player.GetVelocityPerSecond();
             // Linear rolloff makes the volume fade evenly with distance.
-            GameManager.Instance.PlaySoundAtPositionServer(pos, param2, AudioRolloffMode.Linear, 0);
+            GameManager.Instance.PlaySoundAtPositionServer(pos, soundName, AudioRolloffMode.Linear, 0);
         }
     }
 }

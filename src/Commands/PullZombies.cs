@@ -43,12 +43,11 @@ namespace MischiefMaker.Commands
             }
 
             string playerToPull = _params[0]; // pull zombies towards this player
-            // Despite its name, this argument is an upper bound on the distance: only enemies this
-            // close or closer are pulled, and 0 means any.
-            int minDistance = (_params.Count > 1) ? Math.Max(0, MMUtils.ParseInt(_params[1], 0)) : 0; // only pull zombies within this distance (0 for any)
-            // Despite its name, this argument is a head count: spawning continues until pulled
-            // plus spawned reaches it.
-            int maxDistance = (_params.Count > 2) ? Math.Max(0, MMUtils.ParseInt(_params[2], 0)) : 0; // spawn zombies until this many are near the player
+            // An upper bound on the distance: only enemies this close or closer are pulled, and 0
+            // means any.
+            int pullDistance = (_params.Count > 1) ? Math.Max(0, MMUtils.ParseInt(_params[1], 0)) : 0; // only pull zombies within this distance (0 for any)
+            // A head count: spawning continues until pulled plus spawned reaches it.
+            int targetCount = (_params.Count > 2) ? Math.Max(0, MMUtils.ParseInt(_params[2], 0)) : 0; // spawn zombies until this many are near the player
             string transactionId = (_params.Count > 3) ? _params[3] : "0";
             string entityGroup = (_params.Count > 4) ? _params[4] : "ZombiesAll";
 
@@ -68,7 +67,7 @@ namespace MischiefMaker.Commands
 
             StringBuilder zombieIds = new StringBuilder();
 
-            int spawnedZeds = 0;
+            int pulledZeds = 0;
             foreach (Entity entity in GameManager.Instance.World.Entities.list)
             {
                 var entityEnemy = entity as EntityEnemy;
@@ -79,30 +78,30 @@ namespace MischiefMaker.Commands
                     {
                         double distance = Vector3.Distance(curZombie.position, pullPlayer.position);
                         // Enemies already within the safe distance are left where they are.
-                        if (distance >= SAFE_DISTANCE && (minDistance <= 0 || distance <= minDistance))
+                        if (distance >= SAFE_DISTANCE && (pullDistance <= 0 || distance <= pullDistance))
                         {
                             var dist = curZombie.position - pullPlayer.position;
                             // The new offset is a tenth of the old one, capped at 10 either way
                             // per axis.
                             float dx = Math.Max(-10, Math.Min(10, dist.x * .1f));
-                            float dy = Math.Max(-10, Math.Min(10, dist.z * .1f));
-                            double dl = Math.Sqrt(dx * dx + dy * dy);
+                            float dz = Math.Max(-10, Math.Min(10, dist.z * .1f));
+                            double dl = Math.Sqrt(dx * dx + dz * dz);
                             // Short offsets are stretched to the safe distance: an offset of (2,0)
                             // becomes (5,0).
                             if (dl < SAFE_DISTANCE)
                             {
                                 float scale = (float)(SAFE_DISTANCE / dl);
                                 dx = dx * scale;
-                                dy = dy * scale;
+                                dz = dz * scale;
                             }
 
-                            var pos = MMUtils.GetSpawnPosition(pullPlayer.position, dx, dy, true);
+                            var pos = MMUtils.GetSpawnPosition(pullPlayer.position, dx, dz, true);
                             curZombie.SetPosition(pos, true);
                             curZombie.SetRotation(MMUtils.GetDirectionFacingPlayer(pullPlayer.position, pos));
                             // The attack target is held for 3600, the same length used by the
                             // other commands.
                             curZombie.SetAttackTarget(pullPlayer, 3600);
-                            ++spawnedZeds;
+                            ++pulledZeds;
 
                             if (zombieIds.Length > 0)
                             {
@@ -117,14 +116,14 @@ namespace MischiefMaker.Commands
 
             var random = new System.Random();
             // If at least this many were pulled, nothing is spawned.
-            for (int i = spawnedZeds; i < maxDistance; i++)
+            for (int i = pulledZeds; i < targetCount; i++)
             {
                 double angle = random.NextDouble() * 2 * Math.PI;
                 // New enemies spawn on a circle of the safe radius around the player, at a random
                 // angle.
                 float x = (float)(Math.Cos(angle) * SAFE_DISTANCE);
-                float y = (float)(Math.Sin(angle) * SAFE_DISTANCE);
-                Vector3 spawnPos = MMUtils.GetSpawnPosition(pullPlayer.position, x, y, true);
+                float z = (float)(Math.Sin(angle) * SAFE_DISTANCE);
+                Vector3 spawnPos = MMUtils.GetSpawnPosition(pullPlayer.position, x, z, true);
 
                 var zombieId = MMUtils.SpawnZombieFromGroup(entityGroup, spawnPos, pullPlayer.position, null);
                 if (zombieIds.Length > 0)

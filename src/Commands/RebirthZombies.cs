@@ -40,10 +40,10 @@ namespace MischiefMaker.Commands
             HashSet<string> excludedEntityCodes = new HashSet<string>();
             if (_params.Count > 0)
             {
-                foreach (string pi in _params[0].Split(','))
+                foreach (string excludedCode in _params[0].Split(','))
                 {
                     // Plus signs stand for spaces, as in the output.
-                    excludedEntityCodes.Add(pi.Replace("+", " "));
+                    excludedEntityCodes.Add(excludedCode.Replace("+", " "));
                 }
             }
 

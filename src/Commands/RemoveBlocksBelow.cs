@@ -35,14 +35,14 @@ namespace MischiefMaker.Commands
                 return;
             }
 
-            ClientInfo _clientInfo = ConsoleHelper.ParseParamIdOrName(_params[0]);
-            if (_clientInfo == null)
+            ClientInfo clientInfo = ConsoleHelper.ParseParamIdOrName(_params[0]);
+            if (clientInfo == null)
             {
                 SdtdConsole.Instance.Output("MMLog: Remove blocks failed. Player ({0}) not recognized.", _params[0]);
                 return;
             }
 
-            GameManager.Instance.World.Players.dict.TryGetValue(_clientInfo.entityId, out EntityPlayer playerEntity);
+            GameManager.Instance.World.Players.dict.TryGetValue(clientInfo.entityId, out EntityPlayer playerEntity);
             if (playerEntity == null)
             {
                 SdtdConsole.Instance.Output("MMLog: Remove blocks failed. Player ({0}) not found.", _params[0]);
@@ -159,8 +159,8 @@ namespace MischiefMaker.Commands
                 }
 
                 int y = new System.Random().Next(360);
-                Vector3? _rotation = new Vector3?(new Vector3(0f, (float)y, 0f));
-                _clientInfo.SendPackage(NetPackageManager.GetPackage<NetPackageTeleportPlayer>().Setup(pos, _rotation, false));
+                Vector3? rotation = new Vector3?(new Vector3(0f, (float)y, 0f));
+                clientInfo.SendPackage(NetPackageManager.GetPackage<NetPackageTeleportPlayer>().Setup(pos, rotation, false));
             }
 
             SdtdConsole.Instance.Output("MMBlock: {0}", blockChangeInfos.Count);

@@ -44,9 +44,9 @@ namespace MischiefMaker.Commands
             {
                 // Exclusions match EntityName exactly, including spaces, unlike the plus-escaped
                 // names this command writes to its output.
-                foreach (string pi in _params[1].Split(','))
+                foreach (string excludedCode in _params[1].Split(','))
                 {
-                    excludedEntityCodes.Add(pi);
+                    excludedEntityCodes.Add(excludedCode);
                 }
             }
 
@@ -103,26 +103,26 @@ namespace MischiefMaker.Commands
                 // replaced by at most one new entity.
                 GameManager.Instance.World.RemoveEntity(spawn.replacementEntityId, EnumRemoveEntityReason.Unloaded);
                 // The new id is taken by post-incrementing the factory counter.
-                int entityID = EntityFactory.nextEntityID++;
-                EntityAlive templateEntity = EntityFactory.CreateEntity(spawn.entityClass, entityID, spawn.position, spawn.rotation) as EntityAlive;
+                int newEntityId = EntityFactory.nextEntityID++;
+                EntityAlive newEntity = EntityFactory.CreateEntity(spawn.entityClass, newEntityId, spawn.position, spawn.rotation) as EntityAlive;
                 // If the factory does not return an EntityAlive, that corpse is already gone and
                 // nothing is reported for it.
-                if (templateEntity != null)
+                if (newEntity != null)
                 {
-                    templateEntity.SetSpawnerSource(EnumSpawnerSource.Dynamic);
+                    newEntity.SetSpawnerSource(EnumSpawnerSource.Dynamic);
                     if (player != null)
                     {
                         // Both the investigate position and the attack target use 3600 as their
                         // duration, so respawns head toward the player.
-                        templateEntity.SetInvestigatePosition(player.position, 3600, true);
-                        templateEntity.SetAttackTarget(player, 3600);
+                        newEntity.SetInvestigatePosition(player.position, 3600, true);
+                        newEntity.SetAttackTarget(player, 3600);
                     }
 
-                    GameManager.Instance.World.SpawnEntityInWorld(templateEntity);
+                    GameManager.Instance.World.SpawnEntityInWorld(newEntity);
 
                     if (newEntityIds.Length > 0) newEntityIds.Append(",");
-                    var escapedEntityName = templateEntity.EntityName.Replace(" ", "+");
-                    newEntityIds.Append(escapedEntityName).Append(":").Append(entityID);
+                    var escapedEntityName = newEntity.EntityName.Replace(" ", "+");
+                    newEntityIds.Append(escapedEntityName).Append(":").Append(newEntityId);
                 }
             }
 

@@ -77,8 +77,8 @@ namespace MischiefMaker.Commands
 
                 // A separate package is built for each client from the full GameStats instance,
                 // not just the changed stat.
-                NetPackageGameStats _package = NetPackageManager.GetPackage<NetPackageGameStats>().Setup(GameStats.Instance);
-                if (clientInfo != null) clientInfo.SendPackage(_package);
+                NetPackageGameStats package = NetPackageManager.GetPackage<NetPackageGameStats>().Setup(GameStats.Instance);
+                if (clientInfo != null) clientInfo.SendPackage(package);
             }
         }
     }

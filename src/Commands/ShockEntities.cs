@@ -66,13 +66,13 @@ namespace MischiefMaker.Commands
                 for (int i = 0; i < itemCount; i ++)
                 {
                     float x = (entity.position.x + (float)(rnd.NextDouble() * dropArea) - dropAreaHalf);
-                    // Despite the names, this is the drop height: target height plus the drop
-                    // height plus up to 3 extra; the next line is the z coordinate.
-                    float z = (entity.position.y + dropHeight + (float)(rnd.NextDouble() * 3));
-                    float y = entity.position.z + (float)(rnd.NextDouble() * dropArea) - dropAreaHalf;
+                    // The drop height is the target height plus the drop height plus up to 3
+                    // extra.
+                    float y = (entity.position.y + dropHeight + (float)(rnd.NextDouble() * 3));
+                    float z = entity.position.z + (float)(rnd.NextDouble() * dropArea) - dropAreaHalf;
                     // The target's velocity over one second is added so items land where a moving
                     // target is heading.
-                    Vector3 pos = new Vector3(x, z, y) + entity.GetVelocityPerSecond();
+                    Vector3 pos = new Vector3(x, y, z) + entity.GetVelocityPerSecond();
                     GameManager.Instance.World.SpawnEntityInWorld(EntityFactory.CreateEntity(new EntityCreationData
                     {
                         entityClass = EntityClass.FromString("item"),

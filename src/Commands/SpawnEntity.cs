@@ -284,10 +284,10 @@ namespace MischiefMaker.Commands
                         foreach (var action in actions)
                         {
                             // Bear spawns start twice as far out, 4 instead of 2.
-                            int spawBoxDistance = (MMUtils.IsBearSpawn(action.entityCode)) ? 4 : 2;
+                            int spawnBoxDistance = (MMUtils.IsBearSpawn(action.entityCode)) ? 4 : 2;
                             for (int i = 0; i < action.count; i++)
                             {
-                                spawns.Add(GenerateSpawnBox(random, action.entityCode, playerPosition, rearOrRightShoveRotation, spawBoxDistance, spawnRange));
+                                spawns.Add(GenerateSpawnBox(random, action.entityCode, playerPosition, rearOrRightShoveRotation, spawnBoxDistance, spawnRange));
                             }
                         }
                     }
@@ -339,19 +339,19 @@ namespace MischiefMaker.Commands
 
                 case SPAWN_MODE_WALL:
                     double wallDistance = 0f;
-                    double wallXOffset = 0;
+                    double wallDirection = 0;
                     if (inVehicle)
                     {
                         // In a vehicle, the wall is placed two seconds ahead along the velocity.
                         double xOff = playerVelocity.x * 2;
                         double zOff = playerVelocity.z * 2;
                         wallDistance = MMUtils.Hypotenuse(xOff, zOff);
-                        wallXOffset = Math.Atan2(zOff, xOff);
+                        wallDirection = Math.Atan2(zOff, xOff);
                     }
                     else if (vectorMagnitude < STANDING_STILL_THRESHOLD)
                     {
                         wallDistance = 6;
-                        wallXOffset = horizonRotation;
+                        wallDirection = horizonRotation;
                     }
                     else
                     {
@@ -361,7 +361,7 @@ namespace MischiefMaker.Commands
                         double xOffset = Math.Cos(horizonRotation) * wallMagnitude + playerVelocity.x;
                         double yOffset = Math.Sin(horizonRotation) * wallMagnitude + playerVelocity.z;
                         wallDistance = MMUtils.Hypotenuse(xOffset, yOffset);
-                        wallXOffset = Math.Atan2(yOffset, xOffset);
+                        wallDirection = Math.Atan2(yOffset, xOffset);
                     }
                     int totalActions = 0;
                     foreach (var action in actions)
@@ -377,7 +377,7 @@ namespace MischiefMaker.Commands
                         float staggerOffset = (MMUtils.IsBearSpawn(action.entityCode)) ? 2 : 1;
                         for (int i = 0; i < action.count; i++)
                         {
-                            spawns.Add(GenerateSpawnWall(action.entityCode, playerPosition, wallXOffset, wallDistance, xDelta));
+                            spawns.Add(GenerateSpawnWall(action.entityCode, playerPosition, wallDirection, wallDistance, xDelta));
                             // The offset alternates sides and grows outward: 0, +s, -s, +2s, -2s,
                             // where s is 2 for bears and 1 otherwise.
                             xDelta = -xDelta + ((xDelta > 0) ? 0 : staggerOffset);
@@ -508,10 +508,10 @@ namespace MischiefMaker.Commands
             return GenerateSpawn(entityCode, playerPosition, spawnPosition);
         }
 
-        private Spawn GenerateSpawnWall(string entityCode, Vector3 playerPosition, double spawnDirection, double disance, double offset)
+        private Spawn GenerateSpawnWall(string entityCode, Vector3 playerPosition, double spawnDirection, double distance, double offset)
         {
-            float x = (float)(Math.Cos(spawnDirection) * disance);
-            float z = (float)(Math.Sin(spawnDirection) * disance);
+            float x = (float)(Math.Cos(spawnDirection) * distance);
+            float z = (float)(Math.Sin(spawnDirection) * distance);
             x = x + (float)(Math.Cos((spawnDirection) + ((offset < 0) ? -HALF_RAD_CHOTTO : HALF_RAD_CHOTTO)) * Math.Abs(offset));
             z = z + (float)(Math.Sin((spawnDirection) + ((offset < 0) ? -HALF_RAD_CHOTTO : HALF_RAD_CHOTTO)) * Math.Abs(offset));
 

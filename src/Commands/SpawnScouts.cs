@@ -101,8 +101,8 @@ namespace MischiefMaker.Commands
             var random = new System.Random();
             double angle = random.NextDouble() * 2 * Math.PI;
             float x = (float)(Math.Cos(angle) * distanceAway);
-            float y = (float)(Math.Sin(angle) * distanceAway);
-            Vector3 spawnPos = MMUtils.GetSpawnPosition(center, x, y, true);
+            float z = (float)(Math.Sin(angle) * distanceAway);
+            Vector3 spawnPos = MMUtils.GetSpawnPosition(center, x, z, true);
 
             // New creatures spawn around the centre but are aimed at the player's actual position.
             string entityIds = MMUtils.SpawnZombieFromGroup(entityGroup, spawnPos, spawnPlayer.position, spawnerName);

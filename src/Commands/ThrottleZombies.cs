@@ -87,7 +87,7 @@ namespace MischiefMaker.Commands
             int aliveCount = allEnemies.Count;
             SdtdConsole.Instance.Output("MMLog: Total count {0}, limit {1}", aliveCount, limit);
 
-            StringBuilder cl = new StringBuilder();
+            StringBuilder removedEntities = new StringBuilder();
             foreach (EntityAlive alive in allEnemies)
             {
                 // Stops once the remaining count reaches the limit; if the total is already at or
@@ -97,16 +97,16 @@ namespace MischiefMaker.Commands
                     break;
                 }
 
-                if (cl.Length > 0) cl.Append(",");
+                if (removedEntities.Length > 0) removedEntities.Append(",");
                 // Spaces become plus signs so the comma-separated list stays a single token on the
                 // output line.
                 var escapedEntityName = alive.EntityName.Replace(" ", "+");
-                cl.Append(escapedEntityName).Append(":").Append(alive.entityId);
+                removedEntities.Append(escapedEntityName).Append(":").Append(alive.entityId);
                 GameManager.Instance.World.RemoveEntity(alive.entityId, EnumRemoveEntityReason.Unloaded);
                 aliveCount--;
             }
 
-            SdtdConsole.Instance.Output("MMThrottle: {0} {1}", clientId, cl.ToString());
+            SdtdConsole.Instance.Output("MMThrottle: {0} {1}", clientId, removedEntities.ToString());
         }
     }
 }

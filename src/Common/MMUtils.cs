@@ -108,9 +108,9 @@ namespace MischiefMaker.Common
             int zFloorPosition = (int)Math.Round(zPosition);
 
             // first scan for an available y position
-            for (int originalY = 3; originalY > -10; originalY--)
+            for (int yOffset = 3; yOffset > -10; yOffset--)
             {
-                Vector3i localBlockPosition = new Vector3i(xFloorPosition, yPosition + originalY, zFloorPosition);
+                Vector3i localBlockPosition = new Vector3i(xFloorPosition, yPosition + yOffset, zFloorPosition);
                 if (CanMobsSpawnAtPos(world, localBlockPosition.x, localBlockPosition.y, localBlockPosition.z))
                 {
                     return new Vector3(localBlockPosition.x + 0.5f, localBlockPosition.y + 0.5f, localBlockPosition.z + 0.5f);
@@ -336,7 +336,7 @@ namespace MischiefMaker.Common
             {
                 BuffClass enabledClass = BuffManager.GetBuff("buffMMEnabled");
                 BuffClass whitelistEnabledClass = BuffManager.GetBuff("buffMMWhitelistEnabled");
-                BuffClass disbaledClass = BuffManager.GetBuff("buffMMDisabled");
+                BuffClass disabledClass = BuffManager.GetBuff("buffMMDisabled");
 
                 List<BuffValue> activeBuffs = entityPlayer.Buffs.ActiveBuffs;
                 for (int index = 0; index < activeBuffs.Count; index++)
@@ -352,7 +352,7 @@ namespace MischiefMaker.Common
                         {
                             return true;
                         }
-                        if (buffValue.BuffClass.Name == disbaledClass.Name)
+                        if (buffValue.BuffClass.Name == disabledClass.Name)
                         {
                             return true;
                         }
