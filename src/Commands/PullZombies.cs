@@ -70,10 +70,9 @@ namespace MischiefMaker.Commands
             int pulledZeds = 0;
             foreach (Entity entity in GameManager.Instance.World.Entities.list)
             {
-                var entityEnemy = entity as EntityEnemy;
-                if (entityEnemy != null && entity.IsAlive())
+                var curZombie = entity as EntityEnemy;
+                if (curZombie != null && entity.IsAlive())
                 {
-                    var curZombie = (EntityAlive)entityEnemy;
                     if (!curZombie.IsSleeping)
                     {
                         double distance = Vector3.Distance(curZombie.position, pullPlayer.position);

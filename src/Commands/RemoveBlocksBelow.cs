@@ -159,7 +159,7 @@ namespace MischiefMaker.Commands
                 }
 
                 int y = new System.Random().Next(360);
-                Vector3? rotation = new Vector3?(new Vector3(0f, (float)y, 0f));
+                Vector3 rotation = new Vector3(0f, y, 0f);
                 clientInfo.SendPackage(NetPackageManager.GetPackage<NetPackageTeleportPlayer>().Setup(pos, rotation, false));
             }
 

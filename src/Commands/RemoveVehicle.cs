@@ -74,7 +74,7 @@ namespace MischiefMaker.Commands
                 entityDespawnList.Add(vehicle.entityId);
                 if (blockDamage > 0)
                 {
-                    ExplosionData explosionData = default(ExplosionData);
+                    ExplosionData explosionData = new ExplosionData();
                     explosionData.BlockTags = "";
                     explosionData.BlastPower = 100;
                     explosionData.BlockDamage = blockDamage;

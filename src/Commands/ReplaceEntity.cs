@@ -97,8 +97,7 @@ namespace MischiefMaker.Commands
             foreach (Spawn spawn in spawnsToReplace)
             {
                 int entityId = EntityFactory.nextEntityID++;
-                var newEntityObj = (EntityFactory.CreateEntity(EntityClass.FromString(spawn.entityCode), entityId, spawn.position, spawn.rotation));
-                var newEntityAlive = newEntityObj as EntityAlive;
+                var newEntityAlive = EntityFactory.CreateEntity(EntityClass.FromString(spawn.entityCode), entityId, spawn.position, spawn.rotation) as EntityAlive;
                 if (newEntityAlive == null)
                 {
                     continue;

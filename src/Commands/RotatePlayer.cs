@@ -79,7 +79,7 @@ namespace MischiefMaker.Commands
 
                 // Never below the ground, then raised block by block until the point is air, so
                 // the player does not land inside terrain.
-                position.y = Math.Max(position.y, (float)GameManager.Instance.World.GetTerrainHeight((int)position.x, (int)position.z));
+                position.y = Math.Max(position.y, GameManager.Instance.World.GetTerrainHeight((int)position.x, (int)position.z));
                 Vector3i pos = new Vector3i(position);
                 BlockValue block = GameManager.Instance.World.GetBlock(pos);
                 while (!block.Equals(BlockValue.Air))
