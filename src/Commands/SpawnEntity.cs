@@ -18,7 +18,7 @@ namespace MischiefMaker.Commands
         /// A right angle plus thirty degrees, so each wall member is set back from the wall line as
         /// it steps sideways.
         /// </summary>
-        private static readonly double HALF_RAD_CHOTTO = (Math.PI * 0.5) + (Math.PI / 6);
+        private static readonly double HALF_RAD_CHOTTO = HALF_RAD + (Math.PI / 6);
 
         /// <summary>
         /// Speeds below this, in units per second, count as standing still in the sneaky and wall
