@@ -43,10 +43,7 @@ namespace MischiefMaker.Commands
             }
 
             string playerToPull = _params[0]; // pull zombies towards this player
-            // An upper bound on the distance: only enemies this close or closer are pulled, and 0
-            // means any.
             int pullDistance = (_params.Count > 1) ? Math.Max(0, MMUtils.ParseInt(_params[1], 0)) : 0; // only pull zombies within this distance (0 for any)
-            // A head count: spawning continues until pulled plus spawned reaches it.
             int targetCount = (_params.Count > 2) ? Math.Max(0, MMUtils.ParseInt(_params[2], 0)) : 0; // spawn zombies until this many are near the player
             string transactionId = (_params.Count > 3) ? _params[3] : "0";
             string entityGroup = (_params.Count > 4) ? _params[4] : "ZombiesAll";
